@@ -7,6 +7,7 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using LANBERIO;
 using System.ComponentModel;
+using System.Text;
 
 
 
@@ -294,6 +295,72 @@ namespace LANBERIO
 		public CommandGenerator(DataTable dtTable,string strTableName)
 		{
 			Initial(dtTable,strTableName);
+		}
+
+		/// <summary>
+		/// Builds the INSERT (Added), UPDATE (Modified) or DELETE (Deleted) command from the table's
+		/// columns. Values go in as parameters bound to their source column, marked by name (@p0,
+		/// @p1, ...) when bNamedParameter is true, else by position (?).
+		/// </summary>
+		protected DbCommand BuildCommand(DataRowState rowState,bool bNamedParameter)
+		{
+			DbCommand cmd = CreateCommand();
+			StringBuilder sbColumns = new StringBuilder();
+			StringBuilder sbValues = new StringBuilder();
+			StringBuilder sbWhere = new StringBuilder();
+			DataColumnCollection dcs = m_dtTable.Columns;
+			foreach(DataColumn dc in dcs)
+			{
+				if(rowState == DataRowState.Added ? !IsColumnIgnore(dc) && !IsAutoIncrement(dc)
+					: rowState == DataRowState.Modified && !IsAutoIncrement(dc) && (IsFUFColumn(dc) || !IsColumnIgnore(dc) && !IsPKColumn(dc)))
+				{
+					string strMark = AddParameter(cmd,dc,DataRowVersion.Current,bNamedParameter);
+					sbColumns.Append(sbColumns.Length==0?"":",").Append("[").Append(dc.ColumnName).Append("]");
+					if(rowState == DataRowState.Added)
+					{
+						sbValues.Append(sbValues.Length==0?"":",").Append(strMark);
+					}
+					else
+					{
+						sbColumns.Append("=").Append(strMark);
+					}
+				}
+			}
+			// The key parameters come after the SET ones, as positional parameters need.
+			foreach(DataColumn dc in dcs)
+			{
+				if(rowState != DataRowState.Added && IsPKColumn(dc))
+				{
+					sbWhere.Append(sbWhere.Length==0?" WHERE [":" AND [").Append(dc.ColumnName).Append("]=")
+						.Append(AddParameter(cmd,dc,DataRowVersion.Original,bNamedParameter));
+				}
+			}
+			switch(rowState)
+			{
+				case DataRowState.Added:
+					cmd.CommandText = "INSERT INTO " + m_strTableName + " (" + sbColumns + ") VALUES (" + sbValues + ")";
+					break;
+				case DataRowState.Modified:
+					cmd.CommandText = "UPDATE " + m_strTableName + " SET " + sbColumns + sbWhere;
+					break;
+				default:
+					cmd.CommandText = "DELETE FROM " + m_strTableName + sbWhere;
+					break;
+			}
+			return cmd;
+		}
+
+		/// <summary>
+		/// Adds a parameter bound to the column in the given version and returns its mark in the SQL.
+		/// </summary>
+		private string AddParameter(DbCommand cmd,DataColumn dc,DataRowVersion version,bool bNamedParameter)
+		{
+			DbParameter p = cmd.CreateParameter();
+			p.ParameterName = "@p" + cmd.Parameters.Count;
+			p.SourceColumn = dc.ColumnName;
+			p.SourceVersion = version;
+			cmd.Parameters.Add(p);
+			return bNamedParameter ? p.ParameterName : "?";
 		}
 
 		[Description("获取或设置表名")]
