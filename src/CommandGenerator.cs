@@ -667,7 +667,7 @@ namespace LANBERIO
 			{
 				m_aPKFields.Clear();
 			}
-			m_aPKFields.Add(m_strAutoIncField);
+			m_aPKFields.Add(m_strAutoIncField.ToUpper());
 			return true;
 		}
 
