@@ -361,7 +361,7 @@ namespace SqlServerStub
                     }
                 }
             }
-            catch (SqliteException ex)
+            catch (Exception ex)
             {
                 WriteError(w, ex.Message);
             }
