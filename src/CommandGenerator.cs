@@ -195,38 +195,44 @@ namespace LANBERIO
 				trans = null;
 			}
 			
-			// Step mode runs all deletes, then updates, then inserts. Each row is accepted as it
-			// goes when bAcceptChange is true.
-			if(bStepExecute)
+			try
 			{
-				Execute(m_dtTable.Select(null,null,DataViewRowState.Deleted),con,trans,bAutoReplaceAutoInc,bAcceptChange);
-				Execute(m_dtTable.Select(null,null,DataViewRowState.ModifiedCurrent),con,trans,bAutoReplaceAutoInc,bAcceptChange);
-				Execute(m_dtTable.Select(null,null,DataViewRowState.Added),con,trans,bAutoReplaceAutoInc,bAcceptChange);
-			}
-			else
-			{
-				DataRowCollection drss = m_dtTable.Rows;
-				int i;
-				int count=drss.Count;
-				// Rows stay in the table until AcceptChanges, so Rows.Count is still valid while
-				// the loop runs, including for deleted rows.
-				for(i=0;i<count;i++)
+				// Step mode runs all deletes, then updates, then inserts. Each row is accepted as it
+				// goes when bAcceptChange is true.
+				if(bStepExecute)
 				{
-					DataRow dr = drss[i];
-					// Acceptance is deferred to a single table-wide AcceptChanges, so row states
-					// do not change while the loop is running.
-					Execute(dr,con,trans,bAutoReplaceAutoInc,false,dr.RowState);
+					Execute(m_dtTable.Select(null,null,DataViewRowState.Deleted),con,trans,bAutoReplaceAutoInc,bAcceptChange);
+					Execute(m_dtTable.Select(null,null,DataViewRowState.ModifiedCurrent),con,trans,bAutoReplaceAutoInc,bAcceptChange);
+					Execute(m_dtTable.Select(null,null,DataViewRowState.Added),con,trans,bAutoReplaceAutoInc,bAcceptChange);
 				}
-				// If any command throws, this line is never reached and the table keeps all of its
-				// pending changes.
-				if(bAcceptChange)
+				else
 				{
-					m_dtTable.AcceptChanges();
+					DataRowCollection drss = m_dtTable.Rows;
+					int i;
+					int count=drss.Count;
+					// Rows stay in the table until AcceptChanges, so Rows.Count is still valid while
+					// the loop runs, including for deleted rows.
+					for(i=0;i<count;i++)
+					{
+						DataRow dr = drss[i];
+						// Acceptance is deferred to a single table-wide AcceptChanges, so row states
+						// do not change while the loop is running.
+						Execute(dr,con,trans,bAutoReplaceAutoInc,false,dr.RowState);
+					}
+					// If any command throws, this line is never reached and the table keeps all of its
+					// pending changes.
+					if(bAcceptChange)
+					{
+						m_dtTable.AcceptChanges();
+					}
 				}
 			}
-			if(bopen)
+			finally
 			{
-				con.Close();
+				if(bopen)
+				{
+					con.Close();
+				}
 			}
 
 		}

@@ -436,8 +436,8 @@ namespace LANBERIO
             {
                 string strVariant = aVariant[i];
 
-                // The base class gives every variable 0; subclasses supply real values by
-                // overriding GetVariantValue.
+                // The base class gives every variable 1, so Parse can check a formula that
+                // divides by a variable; subclasses supply real values by overriding GetVariantValue.
                 decimal dValue = GetVariantValue(strVariant);
 
                 mapVariantValue[strVariant] = dValue;
@@ -461,7 +461,7 @@ namespace LANBERIO
         /// </summary>
         protected virtual decimal GetVariantValue(string strVariant)
         {
-            decimal dReturn = 0;
+            decimal dReturn = 1;
 
             return dReturn;
         }

@@ -35,6 +35,9 @@ public class FormulaTests
 
         parser.Values["单价"] = 2m;
         Assert.Equal(1.5m + 2m, parser.Calculate());
+
+        FormulaParser plain = new FormulaParser("单价／数量");
+        Assert.True(plain.Parse(), plain.ErrorMsg);
     }
 
     [Theory]
