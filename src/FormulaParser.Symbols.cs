@@ -20,16 +20,16 @@ namespace LANBERIO
         /// <summary>
         /// 公式中不允许的字符：列引用、字符串和日期的界定符
         /// </summary>
-        private static readonly char[] m_achChars = { '[', ']', '`', '\'', '"', '#' };
-        private static char[] Chars
+        private static readonly char[] m_achIllegalChars = { '[', ']', '`', '\'', '"', '#' };
+        private static char[] IllegalChars
         {
-            get { return m_achChars; }
+            get { return m_achIllegalChars; }
         }
 
         /// <summary>
         /// 计算结果所在的行
         /// </summary>
-        private static int GetFormulaParserValueIndex()
+        private static int GetValueRowIndex()
         {
             return 0;
         }
@@ -37,7 +37,7 @@ namespace LANBERIO
         /// <summary>
         /// 计算用的列：0为decimal列，1为字符串列
         /// </summary>
-        private static int GetFormulaParserColumnIndex(bool bString)
+        private static int GetValueColumnIndex(bool bString)
         {
             return bString ? 1 : 0;
         }
@@ -45,7 +45,7 @@ namespace LANBERIO
         /// <summary>
         /// 字符类型：1为括号，2为操作符（包括IIF参数的逗号），0为其它
         /// </summary>
-        private static int GetFormulaParserCharIndex(char ch)
+        private static int GetCharClassIndex(char ch)
         {
             if ("()".IndexOf(ch) != -1)
             {

@@ -111,7 +111,7 @@ namespace LANBERIO
         {
             get
             {
-                return (decimal)m_dt.Rows[GetFormulaParserValueIndex()][GetFormulaParserColumnIndex(false)];
+                return (decimal)m_dt.Rows[GetValueRowIndex()][GetValueColumnIndex(false)];
             }
         }
         /// <summary>
@@ -121,7 +121,7 @@ namespace LANBERIO
         {
             set
             {
-                m_dt.Columns[GetFormulaParserColumnIndex(false)].Expression = value;
+                m_dt.Columns[GetValueColumnIndex(false)].Expression = value;
             }
         }
         /// <summary>
@@ -129,14 +129,14 @@ namespace LANBERIO
         /// </summary>
         internal static void SetColumnExpression(string value, bool bString)
         {
-            m_dt.Columns[GetFormulaParserColumnIndex(bString)].Expression = value;
+            m_dt.Columns[GetValueColumnIndex(bString)].Expression = value;
         }
         /// <summary>
         /// 静态计算结果
         /// </summary>
         internal static object GetValue(bool bString)
         {
-            return m_dt.Rows[GetFormulaParserValueIndex()][GetFormulaParserColumnIndex(bString)];
+            return m_dt.Rows[GetValueRowIndex()][GetValueColumnIndex(bString)];
         }
 
         private static List<string> m_astrFunctionArray;
@@ -164,7 +164,7 @@ namespace LANBERIO
         /// <param name="strFormula"></param>
         public FormulaParser(string strFormula)
         {
-            Initail();
+            Initial();
 
             Formula = strFormula;
         }
@@ -174,9 +174,9 @@ namespace LANBERIO
         /// </summary>
         public FormulaParser()
         {
-            Initail();
+            Initial();
         }
-        private void Initail()
+        private void Initial()
         {
             m_asArray = new List<Symbol>();
 
@@ -326,13 +326,11 @@ namespace LANBERIO
                 }
             }
 
-            string str = sb.ToString();
-
-            return str;
+            return sb.ToString();
         }
         private int GetCharIndex(char ch)
         {
-            return GetFormulaParserCharIndex(ch);
+            return GetCharClassIndex(ch);
         }
         /// <summary>
         /// 解析
@@ -349,7 +347,7 @@ namespace LANBERIO
                 string strFormula = m_strFormula;
                 if (strFormula != null && strFormula.Length > 0)
                 {
-                    int nIndex = m_strFormula.IndexOfAny(Chars);
+                    int nIndex = m_strFormula.IndexOfAny(IllegalChars);
                     if (nIndex != -1)
                     {
                         Throw("公式中有非法字符:" + m_strFormula.Substring(nIndex, 1));
@@ -393,7 +391,7 @@ namespace LANBERIO
 
                     // Parsing also evaluates once, so a formula that tokenises but fails to
                     // compute still makes Parse return false.
-                    decimal result = Calculate();
+                    Calculate();
 
                     bResult = true;
                 }
@@ -420,9 +418,9 @@ namespace LANBERIO
 
             // Evaluation goes through a static table shared by all instances, so concurrent
             // parsers overwrite each other's expression.
-            m_dt.Columns[GetFormulaParserColumnIndex(false)].Expression = strFormula;
+            m_dt.Columns[GetValueColumnIndex(false)].Expression = strFormula;
 
-            return (decimal)m_dt.Rows[GetFormulaParserValueIndex()][GetFormulaParserColumnIndex(false)];
+            return (decimal)m_dt.Rows[GetValueRowIndex()][GetValueColumnIndex(false)];
         }
 
         /// <summary>
@@ -453,7 +451,7 @@ namespace LANBERIO
         {
             // Reads whatever expression was last set on the shared table, which may come from a
             // different parser.
-            get { return (decimal)m_dt.Rows[GetFormulaParserValueIndex()][GetFormulaParserColumnIndex(false)]; }
+            get { return (decimal)m_dt.Rows[GetValueRowIndex()][GetValueColumnIndex(false)]; }
         }
 
         /// <summary>
@@ -461,9 +459,7 @@ namespace LANBERIO
         /// </summary>
         protected virtual decimal GetVariantValue(string strVariant)
         {
-            decimal dReturn = 1;
-
-            return dReturn;
+            return 1;
         }
     }
 }
