@@ -31,8 +31,7 @@ namespace LANBERIO
         {
             // Captures the clock once at construction; later reads of the properties keep
             // describing that moment, not the current time.
-            DateTime dt = DateTime.Now;
-            m_dt = dt;
+            m_dt = DateTime.Now;
         }
 
         /// <summary>
@@ -146,7 +145,7 @@ namespace LANBERIO
                 int nMonth = m_calendar.GetMonth(m_dt);
                 int nYear = m_calendar.GetYear(m_dt);
 
-                int nLeapungMonth = 0;
+                int nLeapMonth = 0;
                 // A leap month shifts every later month number up by one in
                 // ChineseLunisolarCalendar, so the first leap month found at or before nMonth is
                 // subtracted back out.
@@ -154,7 +153,7 @@ namespace LANBERIO
                 {
                     if (m_calendar.IsLeapMonth(nYear, i))
                     {
-                        nLeapungMonth = i;
+                        nLeapMonth = i;
                         if (i > 0)
                         {
                             --nMonth;
@@ -167,7 +166,7 @@ namespace LANBERIO
                 // leap month itself and gets the leap prefix, e.g. calendar month 7 with leap
                 // month 7 reduces to 6 and prints as leap month 6.
                 return
-                    (nLeapungMonth == nMonth + 1 ? "闰" : "")
+                    (nLeapMonth == nMonth + 1 ? "闰" : "")
                     + new string(GetUpperChineseMonth(nMonth, true)) + "月";
             }
         }
