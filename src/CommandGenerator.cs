@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Collections;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using LANBERIO;
 using System.ComponentModel;
 using System.Text;
 
@@ -466,7 +465,7 @@ namespace LANBERIO
                     if (count == 1)
                         AddFUF(strFUFs[0]);
                     else
-                        AddRangeFUF(strFUFs); ;
+                        AddRangeFUF(strFUFs);
 				}
 
 			}
@@ -537,7 +536,7 @@ namespace LANBERIO
 					if(count == 1)
 						AddIF(strIFs[0]);
 					else
-						AddRangeIF(strIFs);;
+						AddRangeIF(strIFs);
 				}
 			}
 
@@ -647,7 +646,7 @@ namespace LANBERIO
 					if(count == 1)
 						AddPK(strPKs[0]);
 					else
-						AddRangePK(strPKs);;
+						AddRangePK(strPKs);
 				}
 			}
 		}

@@ -15,12 +15,12 @@ namespace LANBERIO
 
 
 		/// <summary>
-		/// Supplies the OLE DB command used for the identity query; the subclasses that build the
-		/// other commands are not shown here.
+		/// Supplies the OLE DB command object for the insert, update, delete and identity
+		/// commands.
 		/// </summary>
 		public override System.Data.Common.DbCommand CreateCommand()
 		{
-			return new System.Data.OleDb.OleDbCommand();
+			return new OleDbCommand();
 		
 
 		}

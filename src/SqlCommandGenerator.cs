@@ -14,10 +14,10 @@ namespace LANBERIO
 		}
 
 		/// <summary>
-		/// Supplies the SqlClient command used for the identity query, so the query runs against
-		/// SQL Server.
+		/// Supplies the SqlClient command object for the insert, update, delete and identity
+		/// commands.
 		/// </summary>
-		public override  System.Data.Common.DbCommand CreateCommand()
+		public override DbCommand CreateCommand()
 		{
 			return new System.Data.SqlClient.SqlCommand();
 		
