@@ -10,12 +10,12 @@ namespace LANBERIO
         /// </summary>
         private object Calculate(bool bString)
         {
-            if (m_r == null)
+            if (m_rToken == null)
             {
                 // A quoted literal is matched whole, so names inside it are left alone.
-                m_r = new Regex(@"'(?:[^']|'')*'|[^'\s()+\-*/%<>=,]+");
+                m_rToken = new Regex(@"'(?:[^']|'')*'|[^'\s()+\-*/%<>=,]+");
             }
-            string strFormula = m_r.Replace(Formula, delegate (Match m)
+            string strFormula = m_rToken.Replace(Formula, delegate (Match m)
             {
                 object value;
                 if (!m_map.TryGetValue(m.Value, out value))

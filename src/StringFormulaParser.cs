@@ -82,6 +82,6 @@ namespace LANBERIO
             return (decimal)Calculate(false);
         }
 
-        static Regex m_r = null;
+        static Regex m_rToken = null;
     }
 }
